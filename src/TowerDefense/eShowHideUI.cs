@@ -1,0 +1,8 @@
+using hssNET;
+
+
+namespace TowerDefense
+{//-----------------------------------------------------------------------------
+    // * enumerations, constants...
+    public enum eShowHideUI { eShowUI, eHidingUI, eHideUI, eShowingUI};
+}

@@ -1,0 +1,15 @@
+using hssNET;
+
+namespace TowerDefense
+{//-----------------------------------------------------------------------------
+    // * enumerations, constants...
+    public enum eTouchState {
+        /// <summary>
+        /// Touch input modes, from help screens through map movement and tower placement to game
+        /// over.
+        /// </summary>
+        eBeforeShowHelp, eShowHelp,
+        eZoomIningAndMove, eMoveMapOrSelectUnit, eMoveMap,
+        eAddTower, eGameOver,
+    }
+}

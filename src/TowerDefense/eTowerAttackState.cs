@@ -1,0 +1,5 @@
+namespace TowerDefense
+{//-----------------------------------------------------------------------------
+    // * enumerations, constants...
+    public enum eTowerAttackState { eSearchEnemy, eTryToAimEnemy, eFireOnEnemy }
+}
