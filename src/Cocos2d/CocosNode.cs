@@ -259,16 +259,18 @@ namespace Cocos2d
 					transform = CGAffineTransform.Translate(TransformAnchor.X, TransformAnchor.Y);
 				}
 
-				transform = transform.Concat(CGAffineTransform.Translate(Position.X, Position.Y));
+				// Each step is applied to a point before the ones above it, in the order that
+				// Transform() sets up the GL matrix.
+				transform = CGAffineTransform.Translate(Position.X, Position.Y).Concat(transform);
 
 				if (bRot)
 				{
-					transform = transform.Concat(CGAffineTransform.Rotate(Rotation));
+					transform = CGAffineTransform.Rotate(Rotation).Concat(transform);
 				}
 
-				transform = transform.Concat(CGAffineTransform.Scale(ScaleX, ScaleY));
+				transform = CGAffineTransform.Scale(ScaleX, ScaleY).Concat(transform);
 
-				transform = transform.Concat(CGAffineTransform.Translate(-TransformAnchor.X, -TransformAnchor.Y));
+				transform = CGAffineTransform.Translate(-TransformAnchor.X, -TransformAnchor.Y).Concat(transform);
 
 				isTransformDirty = false;
 			}

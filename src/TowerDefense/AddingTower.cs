@@ -8,9 +8,9 @@ namespace TowerDefense
     {
 
         private TowerType curTowerType;
-        private Sprite[] TowerSprites = new Sprite[(int)TowerType.Hero + 1];
+        private Sprite[] TowerSprites = new Sprite[(int)TowerType.Radio + 1];
         /// <summary>
-        /// The order must match the TowerType values, from MiniGun through Hero.
+        /// The order must match the TowerType values, from MiniGun through Radio.
         /// </summary>
         private readonly string[] sFile = new string[]
         {
@@ -25,7 +25,7 @@ namespace TowerDefense
 
         public AddingTower()
         {
-            Range = new float[(int)TowerType.Hero + 1];
+            Range = new float[(int)TowerType.Radio + 1];
             LoadAllTex();
             TowerType = TowerType.MiniGun;
             // Pure green range colour means a valid placement. IsRightPos reads red as the flag.
@@ -42,7 +42,7 @@ namespace TowerDefense
         /// </summary>
         public void LoadAllTex()
         {
-            for (int i = 0; i <= (int)TowerType.Hero; ++i)
+            for (int i = 0; i <= (int)TowerType.Radio; ++i)
             {
                 if (TowerSprites[i] != null)
                 {

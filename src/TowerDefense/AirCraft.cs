@@ -48,14 +48,14 @@ namespace TowerDefense
         /// </summary>
         public override void Pause()
         {
-	        if(EnemyMoveState == eEnemyMoveState.eMoving)
+	        if(EnemyMoveState == eEnemyMoveState.eMoveOnPath)
             {
                 moveSprite.StopAllActions();
 	        }
         }
         public override void UnPause()
         {
-	        if(EnemyMoveState == eEnemyMoveState.eMoving)
+	        if(EnemyMoveState == eEnemyMoveState.eMoveOnPath)
             {
                 moveSprite.RunAction(moveAnimation);
 	        }

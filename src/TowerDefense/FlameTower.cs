@@ -102,8 +102,7 @@ namespace TowerDefense
 
         /// <summary>
         /// Hits moving enemies within FireRange, compared against the squared distance, and within
-        /// 40 rotation units of the tower's facing. The scan stops at the first enemy that is not
-        /// moving.
+        /// 40 rotation units of the tower's facing. Enemies that are not moving are skipped.
         /// </summary>
         void DamageOnEnemys()
         {
@@ -114,9 +113,9 @@ namespace TowerDefense
             for (int i = 0; i < GameMap.Instance.EnemyList.Count; i++)
             {
                 Enemy enemy = GameMap.Instance.EnemyList[i];
-                if (enemy.EnemyMoveState != eEnemyMoveState.eMoving)
+                if (enemy.EnemyMoveState != eEnemyMoveState.eMoveOnPath)
                 {
-                    return;
+                    continue;
                 }
                 float deltaX = Position.X - enemy.Position.X;
                 float deltaY = Position.Y - enemy.Position.Y;

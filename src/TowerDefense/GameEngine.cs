@@ -38,9 +38,9 @@ namespace TowerDefense
         private bool bPauseGame = false;
 
         /// <summary>
-        /// Holds the level 1 price of each tower type, indexed by its TowerType value up to Hero.
+        /// Holds the level 1 price of each tower type, indexed by its TowerType value up to Radio.
         /// </summary>
-        private int[] TowerMoney = new int[(int)TowerType.Hero + 1];
+        private int[] TowerMoney = new int[(int)TowerType.Radio + 1];
         private List<ScoreAndName> myScoreList = new List<ScoreAndName>();
 
         private int waveEnemyIndex = 0;
@@ -71,7 +71,7 @@ namespace TowerDefense
             Scheduler.Instance.ScheduleTimer(tickTimer);
 
             gameState = GameState.Init;
-            for (int i = 0; i <= (int)TowerType.Hero; i++)
+            for (int i = 0; i <= (int)TowerType.Radio; i++)
             {
                 TowerMoney[i] = GameSetting.Instance.GetTowerData((TowerType)i, 1).Price;
             }
@@ -213,7 +213,7 @@ namespace TowerDefense
             WaveIndex = 0;
             UpdateUIOnMoney();
 
-            SoundManager.Instance.StopAllSounds();
+            HSSManager.Instance.StopAllSounds();
             HSSManager.Instance.Play(MusicId.Background);
             GameState = GameState.Playing;
         }
@@ -243,7 +243,7 @@ namespace TowerDefense
 
             GameMap.Instance.ResetPath();
 
-            SoundManager.Instance.StopAllSounds();
+            HSSManager.Instance.StopAllSounds();
             HSSManager.Instance.Play(MusicId.Background);
             GameState = GameState.Playing;
 
@@ -493,7 +493,8 @@ namespace TowerDefense
 
         private bool JudgeGameOverOrLoop()
         {
-            // In normal mode the player wins once the last wave has passed and the field is empty.
+            // In normal mode the player wins once the last wave has passed and the field is empty;
+            // until then no further wave is read.
             if (EndLessGame == false)
             {
                 if (WaveIndex >= GameSetting.Instance.WaveList.Count)
@@ -505,7 +506,7 @@ namespace TowerDefense
                         return true;
                     }
                     else
-                        return false;
+                        return true;
                 }
             }
             else
@@ -531,9 +532,9 @@ namespace TowerDefense
         private void UpdateUIOnMoney()
         {
             // Tower types are assumed to be ordered by price. The index of the first type the
-            // player cannot afford tells the UI how many are available, and Hero+1 means all of
+            // player cannot afford tells the UI how many are available, and Radio+1 means all of
             // them.
-            for (int i = 0; i <= (int)TowerType.Hero; i++)
+            for (int i = 0; i <= (int)TowerType.Radio; i++)
             {
                 if (PlayerMoney < TowerMoney[i])
                 {
@@ -542,7 +543,7 @@ namespace TowerDefense
                 }
             }
 
-            GameLayer.Instance.UpdateUI((int)TowerType.Hero + 1);
+            GameLayer.Instance.UpdateUI((int)TowerType.Radio + 1);
         }
         #endregion
 

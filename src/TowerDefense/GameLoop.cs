@@ -130,7 +130,7 @@ namespace TowerDefense
 			float dx = Position.X - attackEnemy.Position.X;
 			float dy = Position.Y - attackEnemy.Position.Y;
 
-			if (attackEnemy.EnemyMoveState == eEnemyMoveState.eMoving)
+			if (attackEnemy.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
 			{
 				// dx, dy are tower minus enemy, the same sign convention that GetRotation expects.
 				var range = dx * dx + dy * dy;
@@ -537,7 +537,7 @@ namespace TowerDefense
 			{
 				Enemy enemy = GameMap.Instance.EnemyList[i];
 				// Only moving enemies take a hit; dying or other states are skipped.
-				if (enemy.EnemyMoveState != eEnemyMoveState.eMoving)
+				if (enemy.EnemyMoveState != eEnemyMoveState.eMoveOnPath)
 				{
 					continue;
 				}

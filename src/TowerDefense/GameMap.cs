@@ -38,6 +38,8 @@ namespace TowerDefense
             AddChild(towerMenu, 1);
             towerMenu.Alignment = MenuAlignment.Vertical;
             towerMenu.Visible = false;
+            // Scaled about its own origin, so the pop-up stays at the tower at any zoom.
+            towerMenu.AnchorPoint = new CGPoint(0, 0);
 
             // -1 means "no grid cell selected". Callers check bounds before indexing mapUnitData
             // with these values.
@@ -175,6 +177,14 @@ namespace TowerDefense
         }
 
         public TowerType eTowerType { get; set; }
+
+        public ScreenMenu TowerMenu
+        {
+            get
+            {
+                return towerMenu;
+            }
+        }
 
         public bool IsDrawPathInfo { get; set; }
 
@@ -606,11 +616,11 @@ namespace TowerDefense
                             PathManager.Instance.MakePath(MapPath, NodeToMakePath);
 
                             // Removing a block can only open shorter routes, so every walking
-                            // enemy is told to find its route again.
+                            // ground enemy is told to find its route again.
                             for (int i = 0; i < Instance.EnemyList.Count; i++)
                             {
                                 Enemy en = Instance.EnemyList[i];
-                                if (en.EnemyMoveState == eEnemyMoveState.eMove)
+                                if (en as AirCraft == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                                 {
                                     en.IsChangePath = true;
                                 }
@@ -686,7 +696,7 @@ namespace TowerDefense
                 AirCraft air = en as AirCraft;
                 // Only walking ground enemies are checked. Aircraft and enemies in other move
                 // states never block placement.
-                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMove)
+                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                 {
                     int x = System.Math.Abs(curSelX - (int)en.CurGrid.X);
                     int y = System.Math.Abs(curSelY - (int)en.CurGrid.Y);
@@ -712,7 +722,7 @@ namespace TowerDefense
             {
                 Enemy en = Instance.EnemyList[i];
                 AirCraft air = en as AirCraft;
-                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMove)
+                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                 {
                     // Enemies are skipped unless their path crosses the new cell or they stand on
                     // it.

@@ -83,5 +83,11 @@ namespace TowerDefense
         {
             speaker.playMusic(musics[(int)id]);
         }
+
+        public void StopAllSounds()
+        {
+            speaker.stopMusic();
+            speaker.stopSound();
+        }
     }
 }

@@ -59,8 +59,8 @@ namespace TowerDefense
 			// Pauses the main loop before its resources are disposed under it.
 			Director.Instance.IsPaused = true;
 
-            // 关闭SoundManager前停止音乐播放以防其它错误发生
-			SoundManager.Instance.StopAllSounds();
+            // 关闭HSSManager前停止音乐播放以防其它错误发生
+			HSSManager.Instance.StopAllSounds();
 			Director.Instance.Dispose();
 
             HSSManager.Instance.Dispose();
