@@ -10,7 +10,6 @@ namespace TowerDefense
     {
       background = Sprite.SpriteWithFile("Resources\\start\\title.jpg");
       background.Position = new CGPoint(ContentSize.Width / 2, ContentSize.Height / 2);
-      background.Opacity = 0;
       AddChild(background);
       SetInputHanderEnable(true);
 
