@@ -73,12 +73,27 @@ namespace TowerDefense.Tests
 
         public void Run(System.Action action)
         {
-            form.Invoke(action);
+            Run<object>(() =>
+            {
+                action();
+                return null;
+            });
         }
 
+        /// <summary>
+        /// Runs on the window's thread; an exception comes back as itself.
+        /// </summary>
         public T Run<T>(Func<T> func)
         {
-            return (T)form.Invoke(func);
+            try
+            {
+                return (T)form.Invoke(func);
+            }
+            catch (TargetInvocationException ex)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
         }
 
         /// <summary>
@@ -146,21 +161,47 @@ namespace TowerDefense.Tests
         }
 
         /// <summary>
-        /// Draws one frame and reads the pixel at window (x, y) off the screen.
+        /// Draws one frame and reads the window off the screen.
         /// </summary>
-        public Color PixelAt(int x, int y)
+        public Bitmap Screen()
         {
             return Run(() =>
             {
                 Director.Instance.MainLoop();
-                using (Bitmap bitmap = new Bitmap(1, 1))
+                Bitmap bitmap = new Bitmap(480, 800);
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    g.CopyFromScreen(form.PointToScreen(new Point(x, y)), Point.Empty, new Size(1, 1));
-                    Color c = bitmap.GetPixel(0, 0);
-                    return Color.FromArgb(c.R, c.G, c.B);
+                    g.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, new Size(480, 800));
                 }
+                return bitmap;
             });
+        }
+
+        public Color PixelAt(int x, int y)
+        {
+            using (Bitmap bitmap = Screen())
+            {
+                Color c = bitmap.GetPixel(x, y);
+                return Color.FromArgb(c.R, c.G, c.B);
+            }
+        }
+
+        /// <summary>
+        /// The colour in the middle of one of the game's images.
+        /// </summary>
+        public static Color ImageColor(string file)
+        {
+            using (Bitmap bitmap = new Bitmap(TextureManager.Instance.BasePath + file))
+            {
+                Color c = bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2);
+                return Color.FromArgb(c.R, c.G, c.B);
+            }
+        }
+
+        public static void AssertColor(Color expected, Color actual)
+        {
+            Assert.True(Math.Abs(expected.R - actual.R) < 8 && Math.Abs(expected.G - actual.G) < 8
+                && Math.Abs(expected.B - actual.B) < 8, "expected " + expected + " but saw " + actual);
         }
 
         /// <summary>
@@ -170,9 +211,11 @@ namespace TowerDefense.Tests
         {
             Run(() =>
             {
+                // The frame clock counts from the last frame, so one is drawn first.
+                Director.Instance.MainLoop();
                 Scene scene = new Scene();
                 scene.AddChild(new FlashLayer());
-                Director.Instance.Run(scene);
+                Director.Instance.ReplaceScene(scene);
             });
         }
 
