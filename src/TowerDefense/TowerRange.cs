@@ -5,18 +5,16 @@ namespace TowerDefense
 {
     /// <summary>
     /// The firing-range circle of a tower, drawn in r, g, b around the node's origin, which is
-    /// the tower's centre: a translucent disc with a solid rim.
+    /// the tower's centre.
     /// </summary>
     class TowerRange : CocosNode
     {
         const int Segments = 36;
-        const float FillAlpha = 0.2f;
 
         public float r = 1, g = 1, b = 1;
 
         float myFireRange;
-        // The centre followed by the rim points, the first rim point repeated to close the fan.
-        float[] myVertices = new float[(Segments + 2) * 2];
+        float[] myVertices = new float[Segments * 2];
 
         public float FireRange
         {
@@ -24,11 +22,11 @@ namespace TowerDefense
             set
             {
                 myFireRange = value;
-                for (int i = 0; i <= Segments; i++)
+                for (int i = 0; i < Segments; i++)
                 {
                     double angle = 2 * Math.PI * i / Segments;
-                    myVertices[(i + 1) * 2] = (float)(Math.Cos(angle) * myFireRange);
-                    myVertices[(i + 1) * 2 + 1] = (float)(Math.Sin(angle) * myFireRange);
+                    myVertices[i * 2] = (float)(Math.Cos(angle) * myFireRange);
+                    myVertices[i * 2 + 1] = (float)(Math.Sin(angle) * myFireRange);
                 }
             }
         }
@@ -38,12 +36,9 @@ namespace TowerDefense
             gl.EnableClientState(gl.GL_VERTEX_ARRAY);
             gl.VertexPointer(2, gl.GL_FLOAT, 0, myVertices);
 
-            gl.Color4f(r, g, b, FillAlpha);
-            gl.DrawArrays(gl.GL_TRIANGLE_FAN, 0, Segments + 2);
-
             gl.Color4f(r, g, b, 1);
             gl.LineWidth(2);
-            gl.DrawArrays(gl.GL_LINE_LOOP, 1, Segments);
+            gl.DrawArrays(gl.GL_LINE_LOOP, 0, Segments);
             gl.LineWidth(1);
 
             gl.DisableClientState(gl.GL_VERTEX_ARRAY);
