@@ -177,6 +177,8 @@ namespace TowerDefense
         /// </summary>
         public void StartGame()
         {
+            // No snapshot of an earlier game may be saved for this one.
+            saveStream = null;
             GameSetting.Instance.LoadMap(MapIndex, GameLevel);
             Instance.EnemyModifier = GameSetting.Instance.EnemyModifier;
             for (int i = 0; i < 5; i++)
@@ -226,6 +228,9 @@ namespace TowerDefense
             GameMap.Instance.ResetMapData();
             LoadGame();
             GameSetting.Instance.LoadMap(MapIndex, GameLevel);
+            // Endless saves keep only the group modifiers; the base one comes from the map.
+            if (EndLessGame)
+                EnemyModifier = GameSetting.Instance.EnemyModifier;
 
             FastTime = 1.0f;
             waveEnemyIndex = 0;

@@ -486,10 +486,15 @@ namespace TowerDefense
         {
             addingUnit.Position = new CGPoint(-260, -360);
 
-            // A rejected preview only hides and parks the preview unit. The grid and money stay
-            // unchanged.
+            // A rejected preview only hides and parks the preview unit, and gives back the cell's
+            // test block. Money stays unchanged.
             if (addingUnit.IsRightPos == false)
             {
+                if (nGridX >= 0 && nGridX < ColNum && nGridY >= 0 && nGridY < RowNum
+                    && mapUnitData[nGridX, nGridY] == PathInfo.eTestBlock)
+                {
+                    mapUnitData[nGridX, nGridY] = PathInfo.eNone;
+                }
                 addingUnit.IsRightPos = false;
                 addingUnit.IsShowTower = false;
                 addingUnit.Visible = false;
