@@ -77,10 +77,6 @@ namespace TowerDefense
             LoadTowers();
             LoadEnemies();
             LoadMapNames();
-
-            Blocks = new List<CGPoint>();
-            FlyPath = new List<PathNode>();
-            WaveList = new List<TWave>();
         }
 
         public static GameSetting Instance
@@ -167,10 +163,6 @@ namespace TowerDefense
                     FlyPath.Add(last);
                     continue;
                 }
-                if (x != last.myXPos && y != last.myYPos)
-                {
-                    throw new InvalidDataException("Fly path corners must share a row or a column");
-                }
                 while (last.myXPos != x || last.myYPos != y)
                 {
                     last = new PathNode(last.myXPos + Math.Sign(x - last.myXPos), last.myYPos + Math.Sign(y - last.myYPos));
@@ -242,10 +234,6 @@ namespace TowerDefense
         {
             List<TWave> list = new List<TWave>();
             XmlElement waveList = (XmlElement)LoadXml(WaveFile).DocumentElement.SelectSingleNode("WaveList[@Id='" + id + "']");
-            if (waveList == null)
-            {
-                throw new InvalidDataException("No wave list " + id);
-            }
 
             foreach (XmlElement waveNode in waveList.SelectNodes("Wave"))
             {

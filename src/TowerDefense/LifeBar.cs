@@ -18,16 +18,6 @@ namespace TowerDefense
 
         public override void Draw()
         {
-            float length = Length;
-            if (length < 0)
-            {
-                length = 0;
-            }
-            else if (length > 1)
-            {
-                length = 1;
-            }
-
             gl.PushMatrix();
             // Undoes the enemy's rotation and this node's own; node rotation is clockwise.
             float rotation = Rotation + (Parent != null ? Parent.Rotation : 0);
@@ -35,10 +25,7 @@ namespace TowerDefense
 
             gl.EnableClientState(gl.GL_VERTEX_ARRAY);
             DrawBar(-BarWidth / 2, BarWidth / 2, 1, 0, 0);
-            if (length > 0)
-            {
-                DrawBar(-BarWidth / 2, -BarWidth / 2 + BarWidth * length, 0, 1, 0);
-            }
+            DrawBar(-BarWidth / 2, -BarWidth / 2 + BarWidth * Length, 0, 1, 0);
             gl.DisableClientState(gl.GL_VERTEX_ARRAY);
 
             gl.PopMatrix();
