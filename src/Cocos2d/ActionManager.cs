@@ -165,8 +165,8 @@ namespace Cocos2d
         }
 
         /// <summary>
-        /// Done actions are removed in place and the index steps back; a target whose list empties
-        /// is dropped and i steps back too.
+        /// Done actions are stopped and removed in place and the index steps back; a target whose
+        /// list empties is dropped and i steps back too.
         /// </summary>
         void Tick(float dt)
         {
@@ -184,7 +184,8 @@ namespace Cocos2d
                     //action done, do the clean up
                     if (element.actions[j].IsDone())
                     {
-                        //if action is done, then remove it
+                        //if action is done, then stop and remove it
+                        element.actions[j].Stop();
                         element.actions.RemoveAt(j);
                         j--;
                         if (element.actions.Count == 0)

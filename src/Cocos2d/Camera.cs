@@ -97,19 +97,16 @@ namespace Cocos2d
             Dirty = true;
         }
 
-        /// <summary>
-        /// Unlike SetEye, SetCenter and SetUp leave Dirty unchanged.
-        /// </summary>
         public void SetCenter(float x, float y, float z)
         {
             centerX = x; centerY = y; centerZ = z;
-
+            Dirty = true;
         }
 
         public void SetUp(float x, float y, float z)
         {
             upX = x; upY = y; upZ = z;
-
+            Dirty = true;
         }
     }
 }

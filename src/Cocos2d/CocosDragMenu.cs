@@ -166,7 +166,7 @@ namespace Cocos2d
             {
                 MenuDragItem item = ItemForPoint(args.X, args.Y);
                 DragItemBegin(item);
-                if (selectedItem != null && selectedItem.Visible)
+                if (selectedItem != null && selectedItem.Visible && selectedItem.IsSelected)
                 {
                     return EventHandleValue.EventHandled;
                 }
@@ -183,7 +183,7 @@ namespace Cocos2d
             {
                 return EventHandleValue.EventIgnore;
             }
-            if (selectedItem != null && selectedItem.Visible)
+            if (selectedItem != null && selectedItem.Visible && selectedItem.IsSelected)
             {
                 selectedItem.Activate();
             }
@@ -196,7 +196,7 @@ namespace Cocos2d
             {
                 return EventHandleValue.EventIgnore;
             }
-            if (args.Button == MouseButtons.Left && selectedItem != null && selectedItem.Visible)
+            if (args.Button == MouseButtons.Left && selectedItem != null && selectedItem.Visible && selectedItem.IsSelected)
             {
                 DragItemEnd();
                 return EventHandleValue.EventHandled;

@@ -104,6 +104,7 @@ namespace Cocos2d
 					this.anchorPoint = value;
 
 					TransformAnchor = new CGPoint(ContentSize.Width * anchorPoint.X, ContentSize.Height * anchorPoint.Y);
+					isTransformDirty = true;
 				}
 			}
 		}
@@ -114,6 +115,7 @@ namespace Cocos2d
 			{ 
 				this.contentSize = value;
 				TransformAnchor = new CGPoint(contentSize.Width * AnchorPoint.X, contentSize.Height * AnchorPoint.Y);
+				isTransformDirty = true;
 			}
 		}
         public virtual CGRect Rect { get { return new CGRect(Position.X, Position.Y, contentSize.Width, contentSize.Height); } }
@@ -248,9 +250,9 @@ namespace Cocos2d
 
 		public CGAffineTransform NodeToParentTransform(bool bRot)
 		{
-			// The matrix is cached until a setter marks it dirty. A cached result is returned as
-			// is, whatever bRot is now.
-			if (isTransformDirty)
+			// The matrix is cached until a setter marks it dirty or it is asked for with the other
+			// bRot.
+			if (isTransformDirty || isTransformRot != bRot)
 			{
 				transform = CGAffineTransform.AffineTransformIdentify;
 
@@ -273,6 +275,7 @@ namespace Cocos2d
 				transform = CGAffineTransform.Translate(-TransformAnchor.X, -TransformAnchor.Y).Concat(transform);
 
 				isTransformDirty = false;
+				isTransformRot = bRot;
 			}
 
 			return transform;
@@ -436,6 +439,7 @@ namespace Cocos2d
 		private CGPoint anchorPoint;
 		private CGSize contentSize;
 		private bool isTransformDirty;
+		private bool isTransformRot;
 		private CGAffineTransform transform;
 
         	private float rotation;

@@ -27,18 +27,18 @@ namespace Cocos2d
         } 
 
         /// <summary>
-        /// Orders by descending score, so sorting puts the highest first. Equal scores return 1
-        /// both ways, so ties have no stable order. obj must be a ScoreAndName, or the cast throws.
+        /// Orders by descending score, so sorting puts the highest first; equal scores return 0.
+        /// obj must be a ScoreAndName, or the cast throws.
         /// </summary>
         public int CompareTo(object obj)
         {
             int ret = 0;
             ScoreAndName tmp = (ScoreAndName)obj;
-            if (this.nScore <= tmp.nScore)
+            if (this.nScore < tmp.nScore)
             {
                 ret = 1;
             }
-            else
+            else if (this.nScore > tmp.nScore)
             {
                 ret = -1;
             }

@@ -75,8 +75,9 @@ namespace Cocos2d
 
         public void SetStringUni(string str, int offset, int len)
         {
-            // Here len counts characters, not bytes. No terminating NUL is written, so the
-            // zero-filled buffer has to supply it.
+            // Here len counts characters, not bytes. The field is cleared first, so the NULs after
+            // a shorter string end it.
+            Array.Clear(data, offset, len * 2);
             System.Text.Encoding.Unicode.GetBytes(str, 0, Math.Min(str.Length, len), data, offset);
         }
         
@@ -90,13 +91,12 @@ namespace Cocos2d
         {
             if (t.IsPrimitive)
             {
-                // The UInt32 branch reads through GetInt32, so it returns a boxed Int32.
                 if (t.BaseType == typeof(Int32) || t == typeof(Int32))
                     return GetInt32(offset);
                 else if (t.BaseType == typeof(Int16) || t == typeof(Int16))
                     return GetInt16(offset);
                 else if (t.BaseType == typeof(UInt32) || t == typeof(UInt32))
-                    return GetInt32(offset);
+                    return GetUInt32(offset);
                 else if (t.BaseType == typeof(UInt16) || t == typeof(UInt16))
                     return GetUInt16(offset);
                 else if (t.BaseType == typeof(Byte) || t == typeof(Byte))
@@ -150,7 +150,7 @@ namespace Cocos2d
         public string dmDeviceName
         {
             get { return GetStringUni(0, 64); }
-            set { SetStringUni(value, 0, 64); }
+            set { SetStringUni(value, 0, 32); }
         }
         public UInt16 dmSpecVersion
         {
@@ -245,7 +245,7 @@ namespace Cocos2d
         public string dmFormName
         {
             get { return GetStringUni(102, 64); }
-            set { SetStringUni(value, 102, 64); }
+            set { SetStringUni(value, 102, 32); }
         }
         public UInt16 dmLogPixels
         {

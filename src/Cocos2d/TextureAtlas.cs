@@ -47,8 +47,8 @@ namespace Cocos2d
           gl.VertexPointer(3, gl.GL_FLOAT, sizeof(ccV3F_C4F_T2F), (IntPtr)quadPtr);
           // Vertex, colour and texture coordinate share one buffer with a stride of one vertex;
           // color starts after the position and texcoords after position and colour.
-          gl.ColorPointer(4, gl.GL_FLOAT, sizeof(ccV3F_C4F_T2F), (IntPtr)((int)quadPtr + sizeof(ccVertex3F)));
-          gl.TexCoordPointer(2, gl.GL_FLOAT, sizeof(ccV3F_C4F_T2F), (IntPtr)((int)quadPtr + sizeof(ccVertex3F) + sizeof(ccColor4F)));
+          gl.ColorPointer(4, gl.GL_FLOAT, sizeof(ccV3F_C4F_T2F), (IntPtr)((byte*)quadPtr + sizeof(ccVertex3F)));
+          gl.TexCoordPointer(2, gl.GL_FLOAT, sizeof(ccV3F_C4F_T2F), (IntPtr)((byte*)quadPtr + sizeof(ccVertex3F) + sizeof(ccColor4F)));
 
           // Six indices per quad, the first and last repeated, so the quads chain into one strip
           // with degenerate triangles between them. Quad 1 gives 4,4,6,5,7,7.

@@ -94,11 +94,12 @@ namespace TowerDefense.Tests
         {
             Scene scene = RunEmptyScene();
             int fired = 0;
+            CocosNode parent = null;
             window.Run(() =>
             {
                 MenuItemImage item = MenuItemImage.InitWithImages("Resources\\tower\\UI\\sell_normal.png",
                     "Resources\\tower\\UI\\sell_select.png", null, () => fired++, null);
-                CocosNode parent = new CocosNode();
+                parent = new CocosNode();
                 parent.Position = new CGPoint(100, 100);
                 parent.Scale = 2;
                 parent.AddChild(CocosMenu.InitWithItems(item));
@@ -111,6 +112,23 @@ namespace TowerDefense.Tests
             Assert.Equal(0, fired);
             window.Click(210, 630);
             Assert.Equal(1, fired);
+
+            // A new size or anchor moves the drawing and the hit area alike: by 40, then 80 pixels.
+            window.Run(() =>
+            {
+                parent.AnchorPoint = new CGPoint(0.5f, 0.5f);
+                parent.ContentSize = new CGSize(40, 40);
+            });
+            window.Click(200, 640);
+            Assert.Equal(1, fired);
+            window.Click(110, 730);
+            Assert.Equal(2, fired);
+            window.Run(() => parent.AnchorPoint = new CGPoint(1, 1));
+            window.Click(170, 690);
+            Assert.Equal(2, fired);
+            GameWindow.AssertColor(GameWindow.ImageColor("Resources/tower/UI/sell_normal.png"), window.PixelAt(70, 770));
+            window.Click(70, 770);
+            Assert.Equal(3, fired);
         }
 
         [Fact]
@@ -122,7 +140,10 @@ namespace TowerDefense.Tests
             {
                 MenuDragItem item = new MenuDragItem(new CGSize(50, 50), () => activated++, () => stopped++);
                 item.Position = new CGPoint(100, 100);
-                scene.AddChild(CocosDragMenu.InitWithDragItems(item));
+                MenuDragItem disabled = new MenuDragItem(new CGSize(50, 50), () => activated++, () => stopped++);
+                disabled.Position = new CGPoint(300, 100);
+                disabled.IsEnabled = false;
+                scene.AddChild(CocosDragMenu.InitWithDragItems(item, disabled));
             });
 
             window.Click(300, 300);
@@ -135,6 +156,13 @@ namespace TowerDefense.Tests
             Assert.Equal(3, activated);
             Assert.Equal(0, stopped);
             window.MouseUp(210, 310);
+            Assert.Equal(1, stopped);
+
+            // A disabled item is neither started nor stopped.
+            window.MouseDown(320, 670);
+            window.MouseMove(330, 670);
+            window.MouseUp(330, 670);
+            Assert.Equal(3, activated);
             Assert.Equal(1, stopped);
         }
 
@@ -240,8 +268,8 @@ namespace TowerDefense.Tests
         {
             Scene scene = RunEmptyScene();
             int calls = 0;
-            Sprite sprite = null, dying = null;
-            Texture2D frame0 = null, frame1 = null;
+            Sprite sprite = null, dying = null, restored = null;
+            Texture2D frame0 = null, frame1 = null, original = null;
             window.Run(() =>
             {
                 scene.RunAction(Sequence.Actions(new Delay(0.5f), new CallFunction(sender => calls++)));
@@ -250,6 +278,9 @@ namespace TowerDefense.Tests
                 dying = Sprite.SpriteWithFile("Resources\\tower\\laser\\laserlevel1_0.png");
                 scene.AddChild(sprite);
                 scene.AddChild(dying);
+                restored = Sprite.SpriteWithFile("Resources\\tower\\laser\\laserlevel2_0.png");
+                original = restored.DisplayFrame;
+                scene.AddChild(restored);
                 Animation animation = new Animation("fire", 0.1f);
                 animation.AddFrameWithFileName("Resources\\tower\\laser\\laserlevel1_0.png");
                 animation.AddFrameWithFileName("Resources\\tower\\laser\\laserlevel1_1.png");
@@ -257,6 +288,7 @@ namespace TowerDefense.Tests
                 frame1 = animation.Frames[1];
                 sprite.RunAction(new RepeatForever(new Animate(animation)));
                 dying.RunAction(new Animate(animation, false));
+                restored.RunAction(new Animate(animation));
             });
 
             Step(3, 0.05f);
@@ -264,9 +296,11 @@ namespace TowerDefense.Tests
             Assert.Equal(0, calls);
             Step(2, 0.05f);
             Step(1, 0.05f);
-            // The loop starts over; the single run stays on its last frame and ends.
+            // The loop starts over; the single run stays on its last frame and ends, or goes back
+            // to the sprite's own frame when it restores.
             Assert.True(sprite.IsFrameDisplayed(frame0));
             Assert.True(dying.IsFrameDisplayed(frame1));
+            Assert.True(restored.IsFrameDisplayed(original));
             Assert.Equal(0, window.Run(() => dying.NumberOfRunningActions()));
             Step(3, 0.05f);
             Assert.True(sprite.IsFrameDisplayed(frame1));
@@ -303,6 +337,22 @@ namespace TowerDefense.Tests
                 Scheduler.Instance.ScheduleTimer(timer);
             }));
             window.Run(() => Scheduler.Instance.UnscheduleTimer(timer));
+        }
+
+        [Fact]
+        public void DisplayModeFieldsKeepToTheirOwnBytes()
+        {
+            devicemodeW mode = new devicemodeW();
+            mode.dmDeviceName = new string('d', 40);
+            mode.dmFormName = new string('f', 50);
+            Assert.Equal(new string('d', 32), mode.dmDeviceName);
+            Assert.Equal(new string('f', 32), mode.dmFormName);
+            Assert.Equal(192, mode.dmSize);
+            Assert.Equal(0, mode.dmSpecVersion);
+            Assert.Equal(0, mode.dmLogPixels);
+
+            mode.dmPelsWidth = 0x80000000;
+            Assert.Equal(0x80000000, (uint)mode.Get(typeof(uint), 172));
         }
 
         class RecordingLayer : Layer
