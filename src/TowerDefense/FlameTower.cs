@@ -73,7 +73,6 @@ namespace TowerDefense
                 if (!fireSprite.Visible)
                 {
                     fireSprite.Visible = true;
-                    fireSprite.RunAction(fireAni);
                     AddChild(fireSprite);
                 }
             }
@@ -102,7 +101,8 @@ namespace TowerDefense
 
         /// <summary>
         /// Hits moving enemies within FireRange, compared against the squared distance, and within
-        /// 40 rotation units of the tower's facing. Enemies that are not moving are skipped.
+        /// 40 degrees of the tower's facing either way round. Enemies that are not moving are
+        /// skipped.
         /// </summary>
         void DamageOnEnemys()
         {
@@ -123,7 +123,7 @@ namespace TowerDefense
                 if (len < FireRange)
                 {
                     float rot = GetRotation(deltaX, deltaY);
-                    if (Math.Abs(rot - Rotation) < 40)
+                    if (Math.Abs(rot - Rotation) < 40 || Math.Abs(rot - Rotation) > 320)
                     {
                         enemy.Hurt(Damage);
                     }

@@ -432,14 +432,14 @@ namespace TowerDefense
 
 		public override void UnPause()
 		{
-			if (TowerAttackState == eTowerAttackState.eFireOnEnemy)
+			// Once the wave has faded out and hit, its fire stays hidden.
+			if (TowerAttackState == eTowerAttackState.eFireOnEnemy && !bAttackDone)
 			{
 				fireSprite.RunAction(myFireAni);
 
 				if (!fireSprite.Visible)
 				{
 					fireSprite.Visible = true;
-					fireSprite.RunAction(myFireAni);
 					this.AddChild(fireSprite);
 				}
 			}
@@ -549,11 +549,14 @@ namespace TowerDefense
 				if (dRange < FireRange)
 				{
 					// At level 0 only enemies whose bearing differs from the tower rotation by
-					// under 90 or over 150 degrees are hit. Higher levels hit everything in range.
+					// under 90 or over 150 degrees, the shorter way round, are hit. Higher levels
+					// hit everything in range.
 					if (Level == 0)
 					{				
 						float dRot = GetRotation(dx, dy);
 						dRot = Math.Abs(dRot - Rotation);
+						if (dRot > 180)
+							dRot = 360 - dRot;
 						if (dRot < 90 || dRot > 150)
 						{
 							enemy.Hurt(Damage);

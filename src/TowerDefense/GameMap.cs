@@ -315,14 +315,14 @@ namespace TowerDefense
 
         public void ScreenPosToGridPos(ref CGPoint pos)
         {
-            // Cast to int truncates toward zero, so negative coordinates are first pushed 20
-            // further negative before flooring to the 40 px grid. Y is also shifted +20 when
-            // positive.
+            // Cast to int truncates toward zero, so a negative X is first pushed one cell further
+            // negative before flooring to the 40 px grid. Y is shifted 20 away from zero, which
+            // rounds it to the nearest multiple of 40.
             pos.Offset(MapOffset.X, MapOffset.Y);
             //把位置转换成相应的格子坐标
             if (pos.X < 0)
             {
-                pos.X -= 20;
+                pos.X -= GridSize;
             }
             if (pos.Y < 0)
             {
@@ -333,8 +333,8 @@ namespace TowerDefense
                 pos.Y += 20;
             }
             pos.X = (int)(pos.X / GridSize) * GridSize;
-            // For example, X = -10 becomes -30, which gives 0. X = -50 becomes -70, which gives
-            // -40. Then +20 moves X to a cell center.
+            // For example, X = -10 becomes -50, which gives -40. X = -50 becomes -90, which gives
+            // -80. Then +20 moves X to a cell center.
             pos.Y = (int)(pos.Y / GridSize) * GridSize;
             pos.Offset(20, 0);
         }

@@ -139,9 +139,8 @@ namespace TowerDefense
 			okButton.Visible = false;
 			backButton.Visible = false;
 
-			// Uses the length from before the typed letter; a name of one character cannot be
-			// erased.
-			if(backSpacePressed && len>1)
+			// Uses the length from before the typed letter.
+			if(backSpacePressed && len>0)
 				MessageRender.Instance.InputName = MessageRender.Instance.InputName.Substring(0,len-1);
 
 			if(okPressed)

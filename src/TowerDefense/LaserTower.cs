@@ -91,18 +91,17 @@ namespace TowerDefense
             }
         }
         /// <summary>
-        /// Resumes the fire animation. If the sprite was hidden, for example by a level change
-        /// during the pause, it is shown and added back.
+        /// Resumes the fire animation while the shot's fire still shows. If the sprite was hidden,
+        /// for example by a level change during the pause, it is shown and added back.
         /// </summary>
         public override void UnPause()
         {
-            if (TowerAttackState == eTowerAttackState.eFireOnEnemy)
+            if (TowerAttackState == eTowerAttackState.eFireOnEnemy && ReLoadTime >= 1.5f)
             {
                 fireSprite.RunAction(fireAni);
                 if (!fireSprite.Visible)
                 {
                     fireSprite.Visible = true;
-                    fireSprite.RunAction(fireAni);
                     AddChild(fireSprite);
                 }
 

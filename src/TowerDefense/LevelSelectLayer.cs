@@ -149,9 +149,13 @@ namespace TowerDefense
         }
         else
         {
-          // Dragged off: clear the pressed look of start and quit.
+          // Dragged off: clear the pressed look of start and quit, and show the kept level and map.
           myStart.Visible = false;
           myQuit.Visible = false;
+          myEasy.Visible = GameEngine.Instance.GameLevel == 0;
+          myHard.Visible = GameEngine.Instance.GameLevel == 1;
+          myEndless.Visible = GameEngine.Instance.GameLevel == 2;
+          myMapSelect.Position = GameEngine.Instance.MapIndex == 0 ? map1Pos : map2Pos;
         }
       }
 
@@ -186,8 +190,7 @@ namespace TowerDefense
           break;
         //MapSelect
         case eLevelSelection.eMap1:
-          // Map markers move on press even if the release later cancels, so the marker can differ
-          // from MapIndex until the next release.
+          // Map markers move on press; a cancelled release puts the marker back at MapIndex.
           myMapSelect.Position = map1Pos;
           break;
         case eLevelSelection.eMap2:

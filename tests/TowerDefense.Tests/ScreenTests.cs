@@ -70,6 +70,14 @@ namespace TowerDefense.Tests
             window.Click(340, 400);
             window.Click(330, 530);
             window.Click(166, 378);
+            // Pressed and dragged off, a choice is dropped and the screen shows the one kept.
+            window.MouseDown(330, 270);
+            window.MouseUp(240, 760);
+            window.MouseDown(85, 315);
+            window.MouseUp(240, 760);
+            Assert.NotEqual(Screen("Resources/ui/LevelSelect/endless.jpg"), window.PixelAt(85, 315));
+            GameWindow.AssertColor(Screen("Resources/ui/LevelSelect/hard.jpg"), window.PixelAt(166, 378));
+            GameWindow.AssertColor(Screen("Resources/ui/LevelSelect/mapSelect.png"), window.PixelAt(330, 530));
             window.Click(113, 592);
             Assert.Equal(1, GameEngine.Instance.MapIndex);
             Assert.Equal(1, GameEngine.Instance.GameLevel);
@@ -119,6 +127,10 @@ namespace TowerDefense.Tests
             Assert.Equal(2, tower.GridX);
             Assert.Equal(7, tower.GridY);
             Assert.Equal(money - tower.Price, GameEngine.Instance.PlayerMoney);
+
+            // Just left of the map's middle line is the cell on its left.
+            DragTower(MiniGunY, 230, CellY);
+            Assert.Contains(GameMap.Instance.TowerList, t => t.GridX == 3 && t.GridY == 7);
 
             window.Click(BarX, SpeedY);
             Assert.Equal(2.0f, GameEngine.Instance.FastTime);
