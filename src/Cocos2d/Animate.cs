@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-
 namespace Cocos2d
 {
     class Animate : IntervalAction

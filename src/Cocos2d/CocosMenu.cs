@@ -8,13 +8,6 @@ namespace Cocos2d
     /// </summary>
     class CocosMenu : Layer
     {
-        #region 类/结构/枚举
-
-        #endregion
-        #region 静态变量/常量
-
-        #endregion
-
         #region 属性声明
 
         //菜单的排序方式
@@ -61,9 +54,6 @@ namespace Cocos2d
                 AlignMenuItems();
             }
         }
-        #endregion
-
-        #region 类方法
         #endregion
 
         #region 公共方法

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using hssNET;
-
 namespace Cocos2d
 {
 	class CocosNode
@@ -173,7 +171,7 @@ namespace Cocos2d
 				child.OnExit();
 			}
 
-			DeativateTimers();
+			DeactivateTimers();
 
 			IsRunning = false;
 		}
@@ -431,7 +429,7 @@ namespace Cocos2d
 			ActionManager.Instance.ResumeAllActionsForTarget(this);
 		}
 
-		void DeativateTimers()
+		void DeactivateTimers()
 		{
 			ActionManager.Instance.PauseAllActionsForTarget(this);
 		}

@@ -1,5 +1,3 @@
-using hssNET;
-
 namespace Cocos2d
 {
   class Layer : CocosNode, InputHandler
@@ -62,7 +60,7 @@ namespace Cocos2d
     /// Registers or unregisters at once, whether or not the layer is on stage; OnExit then removes
     /// it again only if still enabled.
     /// </summary>
-    public void SetInputHanderEnable(bool bEnable)
+    public void SetInputHandlerEnable(bool bEnable)
     {
       IsInputEnabled = bEnable;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cocos2d;
 using System.Drawing;
 
 namespace Cocos2d

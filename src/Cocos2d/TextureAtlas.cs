@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using hssNET;
 
 namespace Cocos2d
 {

@@ -11,7 +11,7 @@ namespace TowerDefense
       background = Sprite.SpriteWithFile("Resources\\start\\title.jpg");
       background.Position = new CGPoint(ContentSize.Width / 2, ContentSize.Height / 2);
       AddChild(background);
-      SetInputHanderEnable(true);
+      SetInputHandlerEnable(true);
 
       // After a one-second delay the title moves on to the start screen by itself.
       FiniteTimeAction delayAction = Sequence.Actions(new Delay(1.0f), new CallFunction(GotoStart));

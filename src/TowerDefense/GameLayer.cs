@@ -180,8 +180,8 @@ namespace TowerDefense
         /// </summary>
         public void EnablePlayingInput(bool bEnable)
         {
-            myMainMenu.SetInputHanderEnable(bEnable);
-            myZoomMenu.SetInputHanderEnable(bEnable);
+            myMainMenu.SetInputHandlerEnable(bEnable);
+            myZoomMenu.SetInputHandlerEnable(bEnable);
         }
 
         /// <summary>

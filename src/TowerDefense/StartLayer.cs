@@ -54,7 +54,7 @@ namespace TowerDefense
         /// </summary>
         public void EnableUI(bool bEnable)
         {
-            myMenu.SetInputHanderEnable(bEnable);
+            myMenu.SetInputHandlerEnable(bEnable);
         }
 
         /// <summary>

@@ -399,7 +399,7 @@ namespace TowerDefense.Tests
             {
                 foreach (RecordingLayer layer in layers)
                 {
-                    layer.SetInputHanderEnable(true);
+                    layer.SetInputHandlerEnable(true);
                 }
                 InputDispatcher.Instance.AddHandler(layers[1]);
                 layers[4].IsInputEnabled = false;
@@ -409,7 +409,7 @@ namespace TowerDefense.Tests
             Assert.Equal(new[] { "zero", "one" }, log);
 
             log.Clear();
-            window.Run(() => layers[2].SetInputHanderEnable(false));
+            window.Run(() => layers[2].SetInputHandlerEnable(false));
             window.MouseDown(10, 10);
             Assert.Equal(new[] { "zero", "two", "late" }, log);
 
