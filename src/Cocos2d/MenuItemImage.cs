@@ -95,8 +95,7 @@ namespace Cocos2d
         {
             get
             {
-                CGPoint pos = Position;
-                return new CGRect(pos.X - ContentSize.Width * AnchorPoint.X, Position.Y - ContentSize.Height * AnchorPoint.Y, ContentSize.Width, ContentSize.Height);
+                return new CGRect(Position.X - ContentSize.Width * AnchorPoint.X, Position.Y - ContentSize.Height * AnchorPoint.Y, ContentSize.Width, ContentSize.Height);
             }
         }
 

@@ -317,10 +317,9 @@ namespace Cocos2d
 
             // A null device name means the current display, and CDSFlags.None applies the change
             // at once without saving it.
-            CDSRet ret = ChangeDisplaySettingsEx(null,
+            return ChangeDisplaySettingsEx(null,
                                     dm.Data,
                                     IntPtr.Zero, CDSFlags.None, IntPtr.Zero);
-            return ret;
         }
     }
 }

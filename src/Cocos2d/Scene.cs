@@ -4,8 +4,7 @@ namespace Cocos2d
     {
         public Scene()
         {
-            CGSize s = Director.Instance.WindowSize;
-            ContentSize = s;
+            ContentSize = Director.Instance.WindowSize;
             // Anchors at the centre, with RelativeAnchorPoint off so positions are not offset by
             // it.
             RelativeAnchorPoint = false;
