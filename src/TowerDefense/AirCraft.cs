@@ -76,7 +76,7 @@ namespace TowerDefense
             base.Die();
             EnemyMoveState = eEnemyMoveState.eDying;
             GameMap.Instance.RemoveEnemy(this);
-            ObjectFactory.Instance.LauchAExplore(position, ExloreType.eCarExp);
+            ObjectFactory.Instance.LaunchAnExplosion(position, ExplosionType.eCarExp);
         }
     }
 }

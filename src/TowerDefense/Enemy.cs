@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Cocos2d;
-using System.Windows.Forms;
 
 namespace TowerDefense
 {
@@ -30,7 +29,7 @@ namespace TowerDefense
         private CGPoint myCurGrid;
         private CGPoint myLastGrid;
 		
-		protected float myDisAppearTime = 4.0f;
+		protected float myDisappearTime = 4.0f;
 
 		bool bSlowDown;
 		float fSlowTime;
@@ -311,7 +310,7 @@ namespace TowerDefense
                     MoveInMap(dt);
                     break;
                 case eEnemyMoveState.eDying:
-                    Disppear(dt);
+                    Disappear(dt);
                     break;
             }
 		}
@@ -559,7 +558,7 @@ namespace TowerDefense
 			GameEngine.Instance.GameScore += Income;
 		}
 
-		protected virtual void Disppear(float fTime)
+		protected virtual void Disappear(float fTime)
 		{
 		}
 	}

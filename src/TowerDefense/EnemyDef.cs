@@ -1,7 +1,4 @@
 namespace TowerDefense {
-//-----------------------------------------------------------------------------
-// ms Enumerations
-
 	/// <summary>Main enemy type</summary>
 	public enum EnemyType { 
 		/// <summary>Regular human</summary>

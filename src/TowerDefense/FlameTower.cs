@@ -23,7 +23,7 @@ namespace TowerDefense
                 spriteName[i + 2] = "Resources\\tower\\flame\\firelevel" + (i / 3 + 1) + "_2.png";//fire2
             }
             fireSprite = Cocos2d.Sprite.SpriteWithFile(spriteName[Level * 3 + 1]);
-            fireSprite.Visible = false;// for caculate sprite content rect
+            fireSprite.Visible = false;// for calculating the sprite content rect
             RotateSpeed = 4.0f;
             myFireTime = 1.0f;
         }
@@ -94,7 +94,7 @@ namespace TowerDefense
 		        if(myFireTime < ShootSpeed * 2/3 && !bAttackDone)
                 {
 			        bAttackDone = true;
-			        DamageOnEnemys();
+			        DamageOnEnemies();
 		        }
 	        }
         }
@@ -104,7 +104,7 @@ namespace TowerDefense
         /// 40 degrees of the tower's facing either way round. Enemies that are not moving are
         /// skipped.
         /// </summary>
-        void DamageOnEnemys()
+        void DamageOnEnemies()
         {
             if (GameEngine.Instance.GameState != GameState.Playing)
             {

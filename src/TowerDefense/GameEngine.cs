@@ -180,9 +180,9 @@ namespace TowerDefense
             // No snapshot of an earlier game may be saved for this one.
             saveStream = null;
             GameSetting.Instance.LoadMap(MapIndex, GameLevel);
-            Instance.EnemyModifier = GameSetting.Instance.EnemyModifier;
+            EnemyModifier = GameSetting.Instance.EnemyModifier;
             for (int i = 0; i < 5; i++)
-                EnemyGroupModifier[i] = Instance.EnemyModifier;
+                EnemyGroupModifier[i] = EnemyModifier;
 
             GameScore = 0;
 
@@ -293,7 +293,7 @@ namespace TowerDefense
             if (ScoreList.Count >= 10)
                 ScoreList.RemoveAt(ScoreList.Count - 1);
 
-            ScoreAndName score = new ScoreAndName(name, GameSetting.Instance.MapSettingFile[MapIndex], GameScore, Instance.GameLevel);
+            ScoreAndName score = new ScoreAndName(name, GameSetting.Instance.MapSettingFile[MapIndex], GameScore, GameLevel);
             ScoreList.Add(score);
             ScoreList.Sort();
 
@@ -421,10 +421,10 @@ namespace TowerDefense
             waveEnemyElapsed += dt;
             // The first enemy of a group waits for the group's StartDelay, and each later one
             // waits for its Interval.
-            if ((waveEnemyCountIndex == 0 && waveEnemyElapsed > waveData.Enemys[waveEnemyIndex].StartDelay) ||
-                (waveEnemyCountIndex > 0 && waveEnemyElapsed > waveData.Enemys[waveEnemyIndex].Interval))
+            if ((waveEnemyCountIndex == 0 && waveEnemyElapsed > waveData.Enemies[waveEnemyIndex].StartDelay) ||
+                (waveEnemyCountIndex > 0 && waveEnemyElapsed > waveData.Enemies[waveEnemyIndex].Interval))
             {
-                WaveEnemy enemyInfo = waveData.Enemys[waveEnemyIndex];
+                WaveEnemy enemyInfo = waveData.Enemies[waveEnemyIndex];
 
                 EnemyDef def = enemyInfo.Start;
                 // Random.Next excludes its upper bound, so End itself is never chosen.
@@ -438,11 +438,11 @@ namespace TowerDefense
                 {
                     if (this.EndLessGame)
                     {
-                        e.Life = (float)enemyInfo.HealthModifier * (float)data.Life * GetEndLessModifier();
+                        e.Life = enemyInfo.HealthModifier * data.Life * GetEndLessModifier();
                     }
                     else
                     {
-                        e.Life = (float)enemyInfo.HealthModifier * (float)data.Life * this.EnemyModifier;
+                        e.Life = enemyInfo.HealthModifier * data.Life * this.EnemyModifier;
                     }
                     e.NormalSpeed = e.Speed = data.Speed;
                     // GameLevel 1 uses the hard income table.
@@ -470,7 +470,7 @@ namespace TowerDefense
                     waveEnemyCountIndex = 0;
                     waveEnemyIndex++;
 
-                    if (waveEnemyIndex >= waveData.Enemys.Count)
+                    if (waveEnemyIndex >= waveData.Enemies.Count)
                     {
                         waveEnemyIndex = 0;
                         WaveIndex++;
@@ -487,7 +487,7 @@ namespace TowerDefense
         /// </summary>
         private float GetEndLessModifier()
         {
-            if (WaveIndex >= 85 && MessageRender.Instance.WaveIndex > WaveIndex)
+            if (WaveIndex >= LoopRound && MessageRender.Instance.WaveIndex > WaveIndex)
             {
                 int ie = (WaveIndex - LoopRound + 1) % 3;
                 return EnemyGroupModifier[ie];

@@ -145,7 +145,7 @@ namespace TowerDefense
         public void ReLoadTex(bool bShowHelp)
         {
             myMainMenu.LoadTex();
-            myMainMenu.ShowOrHideALLUI(true);
+            myMainMenu.ShowOrHideAllUI(true);
             myMainMenu.Opacity = 1;
             myZoomMenu.LoadTex();
             myZoomMenu.Visible = true;
@@ -308,7 +308,7 @@ namespace TowerDefense
             if (GameMap.Instance.ScaleX < 2)
             {
                 GameMap.Instance.Scale = GameMap.Instance.ScaleX + 0.5f;
-                GameMap.Instance.RecaclulateMapPos(false);
+                GameMap.Instance.RecalculateMapPos(false);
             }
         }
 
@@ -318,7 +318,7 @@ namespace TowerDefense
             if (GameMap.Instance.ScaleX > 1)
             {
                 GameMap.Instance.Scale = GameMap.Instance.ScaleX - 0.5f;
-                GameMap.Instance.RecaclulateMapPos(true);
+                GameMap.Instance.RecalculateMapPos(true);
             }
         }
 
@@ -437,7 +437,7 @@ namespace TowerDefense
                 case eShowHideUI.eHideUI:
                     if (NoRespondTime < HideUITime)
                     {
-                        myMainMenu.ShowOrHideALLUI(true);
+                        myMainMenu.ShowOrHideAllUI(true);
                         myZoomMenu.Visible = true;
                         GameEngine.Instance.UIState = eShowHideUI.eShowingUI;
                     }
@@ -447,7 +447,7 @@ namespace TowerDefense
                         myMainMenu.Opacity = myZoomMenu.Opacity = fOpacity;
                         if (fOpacity <= 0)
                         {
-                            myMainMenu.ShowOrHideALLUI(false);
+                            myMainMenu.ShowOrHideAllUI(false);
                             myZoomMenu.Visible = false;
                             GameEngine.Instance.UIState = eShowHideUI.eHideUI;
                         }

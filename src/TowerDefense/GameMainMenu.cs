@@ -89,7 +89,7 @@ namespace TowerDefense
         {
             myPauseSel.Visible = bPause;
         }
-        public void ShowOrHideALLUI(bool bVisible)
+        public void ShowOrHideAllUI(bool bVisible)
         {
             Visible = bVisible;
             mySpriteForMoney[nCurShowIndex].Visible = bVisible;
@@ -258,7 +258,7 @@ namespace TowerDefense
                 return -1;
             }
             y -= (int)fYOffset;
-            return y =  y / ItemSize;
+            return y / ItemSize;
         }
         
         private bool SelectSnap(int x, int y)
@@ -301,10 +301,11 @@ namespace TowerDefense
                     break;
                 default:
                     {
-                        // nSelect-3 turns a slot index into a tower type, 0 to 5.
-                        if (nCurShowIndex > nSelect-3)
+                        // Counting from the first tower slot turns a slot index into a tower type, 0
+                        // to 5.
+                        if (nCurShowIndex > nSelect - (int)SelectIndex.eMiniGun)
                         {
-                            DragActivehandler(nSelect - 3);
+                            DragActivehandler(nSelect - (int)SelectIndex.eMiniGun);
                         }
                     }
                     break;

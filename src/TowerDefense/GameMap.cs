@@ -57,7 +57,7 @@ namespace TowerDefense
         public void ResetMapData()
         {
 
-            ObjectFactory.Instance.RemoveALLObjects();
+            ObjectFactory.Instance.RemoveAllObjects();
 
             // Only the towers tracked in TowerList are detached from Children. Any other child
             // nodes stay attached.
@@ -249,16 +249,16 @@ namespace TowerDefense
         {
             Scale = 1;
             // centerPos is the unscaled map center. centerRealPos is kept equal to centerPos times
-            // Scale by RecaclulateMapPos.
+            // Scale by RecalculateMapPos.
             centerRealPos = centerPos = new CGPoint(ContentSize.Width / 2, ContentSize.Height / 2);
             Position = centerRealPos;
             // MapOffset is the negated center. ScreenPosToGridPos adds it to move touch positions
             // into map space.
-            Instance.SetMapOffset(centerRealPos);
-            RecaclulateMapPos(false);
+            SetMapOffset(centerRealPos);
+            RecalculateMapPos(false);
         }
 
-        public void RecaclulateMapPos(bool bZoomOut)
+        public void RecalculateMapPos(bool bZoomOut)
         {
             centerRealPos.X = centerPos.X * Scale;
             centerRealPos.Y = centerPos.Y * Scale;
@@ -280,9 +280,8 @@ namespace TowerDefense
             float xOffset, yOffset;
             CGPoint point;
 
-            CGPoint pos = Position;
             // xOffset and yOffset are how far the map has been panned from its scaled center.
-            xOffset = pos.X - centerRealPos.X;
+            xOffset = Position.X - centerRealPos.X;
             yOffset = Position.Y - centerRealPos.Y;
 
             x -= (int)xOffset;
@@ -303,8 +302,7 @@ namespace TowerDefense
 
             CGPoint point = Director.Instance.ConvertCoordinate(x, y);
             float xOffset, yOffset;
-            CGPoint pos = Position;
-            xOffset = pos.X - centerRealPos.X;
+            xOffset = Position.X - centerRealPos.X;
             yOffset = Position.Y - centerRealPos.Y;
             // The Y offset is negated to match the flipped axis used in InputPosToMapPos.
             point.Offset(xOffset, -yOffset);
@@ -374,14 +372,12 @@ namespace TowerDefense
 
         public void SetMapOffset(CGPoint point)
         {
-            CGPoint p;
-            p = point;
             // The offset is the negated point, so adding it later cancels the map's center
             // translation.
-            p.X *= -1;
-            p.Y *= -1;
+            point.X *= -1;
+            point.Y *= -1;
 
-            MapOffset = p;
+            MapOffset = point;
         }
 
         public void OnDragMove(CGPoint touchPos)
@@ -534,7 +530,7 @@ namespace TowerDefense
                 }
             }
             //怪物都要重寻路径
-            ReNewALLEnemyPath(bNeedRePath);
+            RenewAllEnemyPath(bNeedRePath);
 
             Tower newUnit = ObjectFactory.CreateTower(eTowerType);
             newUnit.GridX = nGridX;
@@ -622,9 +618,9 @@ namespace TowerDefense
 
                             // Removing a block can only open shorter routes, so every walking
                             // ground enemy is told to find its route again.
-                            for (int i = 0; i < Instance.EnemyList.Count; i++)
+                            for (int i = 0; i < EnemyList.Count; i++)
                             {
-                                Enemy en = Instance.EnemyList[i];
+                                Enemy en = EnemyList[i];
                                 if (en as AirCraft == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                                 {
                                     en.IsChangePath = true;
@@ -695,13 +691,12 @@ namespace TowerDefense
 
         public bool CheckAllEnemyPath()
         {
-            for (int i = 0; i < Instance.EnemyList.Count; i++)
+            for (int i = 0; i < EnemyList.Count; i++)
             {
-                Enemy en = Instance.EnemyList[i];
-                AirCraft air = en as AirCraft;
+                Enemy en = EnemyList[i];
                 // Only walking ground enemies are checked. Aircraft and enemies in other move
                 // states never block placement.
-                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
+                if (en as AirCraft == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                 {
                     int x = System.Math.Abs(curSelX - (int)en.CurGrid.X);
                     int y = System.Math.Abs(curSelY - (int)en.CurGrid.Y);
@@ -721,13 +716,12 @@ namespace TowerDefense
             return true;
         }
         //怪物更新各自的路线
-        public void ReNewALLEnemyPath(bool bMainPathChange)
+        public void RenewAllEnemyPath(bool bMainPathChange)
         {
-            for (int i = 0; i < Instance.EnemyList.Count; i++)
+            for (int i = 0; i < EnemyList.Count; i++)
             {
-                Enemy en = Instance.EnemyList[i];
-                AirCraft air = en as AirCraft;
-                if (air == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
+                Enemy en = EnemyList[i];
+                if (en as AirCraft == null && en.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                 {
                     // Enemies are skipped unless their path crosses the new cell or they stand on
                     // it.
@@ -781,16 +775,16 @@ namespace TowerDefense
 
         public void ShowTowerUI()
         {
-            if (Instance.CurSelectUnit != null)
+            if (CurSelectUnit != null)
             {
                 // ShowTowerRange doubles as an "already shown" flag, so a repeated call does not
                 // set up the menu again.
-                if (Instance.CurSelectUnit.ShowTowerRange == true)
+                if (CurSelectUnit.ShowTowerRange == true)
                 {
                     return;
                 }
 
-                Instance.CurSelectUnit.ShowTowerRange = true;
+                CurSelectUnit.ShowTowerRange = true;
 
                 towerMenu.Visible = true;
                 // The inverse scale keeps the menu the same size on screen at any zoom. Padding is
@@ -799,13 +793,13 @@ namespace TowerDefense
                 towerMenu.Position = new CGPoint(CurSelectUnit.Position.X, CurSelectUnit.Position.Y);
                 towerMenu.Padding = GridSize / Scale;
 
-                levelUpItem.SelectHandler = Instance.CurSelectUnit.LevelUp;
+                levelUpItem.SelectHandler = CurSelectUnit.LevelUp;
                 // Upgrade is disabled at level 2 or above, or when the player cannot pay
                 // UpgradePrice.
-                levelUpItem.IsEnabled = !(Instance.CurSelectUnit.Level >= 2
-                    || GameEngine.Instance.PlayerMoney < Instance.CurSelectUnit.UpgradePrice);
+                levelUpItem.IsEnabled = !(CurSelectUnit.Level >= 2
+                    || GameEngine.Instance.PlayerMoney < CurSelectUnit.UpgradePrice);
 
-                selltowerItem.SelectHandler = Instance.CurSelectUnit.Sell;
+                selltowerItem.SelectHandler = CurSelectUnit.Sell;
 
                 towerMenu.Visible = true;
             }
@@ -813,17 +807,17 @@ namespace TowerDefense
         //触摸位置是否在选择范围内。参数为实际的触摸位置
         private bool IsSelectionAvailable(CGPoint point)
         {
-            float xLightping = point.X - MapEdgeX;
-            float yLightping = point.Y - MapEdgeY;
+            float xFromEdge = point.X - MapEdgeX;
+            float yFromEdge = point.Y - MapEdgeY;
 
-            if (yLightping < 0 || xLightping < 0)
+            if (yFromEdge < 0 || xFromEdge < 0)
             {
                 return false;
             }
             // Cell index is the floor of the offset over 40. For example, point (-100, -200) gives
             // cell (1, 1).
-            curSelX = (int)(xLightping / GridSize);
-            curSelY = (int)(yLightping / GridSize);
+            curSelX = (int)(xFromEdge / GridSize);
+            curSelY = (int)(yFromEdge / GridSize);
 
             if (curSelX < 0 || curSelX >= ColNum
                 || curSelY < 0 || curSelY >= RowNum)
@@ -835,15 +829,15 @@ namespace TowerDefense
         //触摸位置是否在选择范围内。专门为无线电设置运算。
         private bool IsSelectionAvailableOnRadio(CGPoint point)
         {
-            float xLightping = point.X - MapEdgeX;
-            float yLightping = point.Y - MapEdgeY;
+            float xFromEdge = point.X - MapEdgeX;
+            float yFromEdge = point.Y - MapEdgeY;
 
-            if (yLightping < 0 || xLightping < 0)
+            if (yFromEdge < 0 || xFromEdge < 0)
             {
                 return false;
             }
-            curSelX = (int)(xLightping / GridSize);
-            curSelY = (int)(yLightping / GridSize);
+            curSelX = (int)(xFromEdge / GridSize);
+            curSelY = (int)(yFromEdge / GridSize);
 
             // Radio selection drops the last column and row, so the cell at (x+1, y+1) is always
             // inside the grid.
@@ -981,8 +975,8 @@ namespace TowerDefense
 
         public const int mapWidth = 480;
         public const int mapHeight = 800;
-        public float mapRealWidth = 480;
-        public float mapRealHeight = 800;
+        public float mapRealWidth = mapWidth;
+        public float mapRealHeight = mapHeight;
 
         public const float GridSize = 40;
         private const int MapEdgeX = -160;

@@ -41,11 +41,11 @@ namespace TowerDefense
     {
         public TWave()
         {
-            Enemys = new List<WaveEnemy>();
+            Enemies = new List<WaveEnemy>();
         }
 
         public float StartDelay { get; set; }
-        public List<WaveEnemy> Enemys { get; private set; }
+        public List<WaveEnemy> Enemies { get; private set; }
     }
 
     /// <summary>
@@ -254,7 +254,7 @@ namespace TowerDefense
                         enemy.Interval = GetFloat(group, "Interval", 1);
                         enemy.Speed = GetFloat(group, "Speed", 0);
                         enemy.StartDelay = GetFloat(group, "StartDelay", 0);
-                        wave.Enemys.Add(enemy);
+                        wave.Enemies.Add(enemy);
                     }
                     list.Add(wave);
                 }

@@ -19,7 +19,7 @@ namespace TowerDefense
         {
             speaker = new hssNET.Speaker();
             // 44100 Hz, 16-bit, stereo. The return code is ignored.
-            int rc = speaker.open(44100, 16, true, 1, 5);
+            speaker.open(44100, 16, true, 1, 5);
 
             // The order here must match the SoundId values, because Play indexes sounds by
             // (int)id.
@@ -35,14 +35,11 @@ namespace TowerDefense
                                      ,"Resources\\Sound\\Menu.wav"
                                      ,"Resources\\Sound\\ShowTitle.wav"
                                      ,"Resources\\Sound\\Snap.wav"};
-            // Must equal the soundPath length, or the loop reads past the array or skips entries.
-            const int SeSize = 12;
-            hssNET.Sound[] se = new hssNET.Sound[SeSize];
-            for (int i = 0; i < SeSize; i++)
+            for (int i = 0; i < (int)SoundId.SoundCount; i++)
             {
-                se[i] = new hssNET.Sound();
-                se[i].load(TextureManager.Instance.BasePath+ soundPath[i]);
-                sounds.Add(se[i]);
+                hssNET.Sound sound = new hssNET.Sound();
+                sound.load(TextureManager.Instance.BasePath+ soundPath[i]);
+                sounds.Add(sound);
             }
             // A single looping track, so MusicId values index musics.
             hssNET.Music music = new hssNET.Music();

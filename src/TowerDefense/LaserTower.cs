@@ -60,7 +60,7 @@ namespace TowerDefense
             if (!IsLaserOut)
             {
                 IsLaserOut = true;
-                ObjectFactory.Instance.LauchALaserBall(position, attackEnemy, Level);
+                ObjectFactory.Instance.LaunchALaserBall(position, attackEnemy, Level);
                 HSSManager.Instance.Play(SoundId.LaserShoot);
             }
             else

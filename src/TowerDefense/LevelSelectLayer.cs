@@ -1,5 +1,4 @@
 using Cocos2d;
-using hssNET;
 
 namespace TowerDefense
 {

@@ -70,7 +70,7 @@ namespace TowerDefense
                 bStrikeDone = true;
                 if (attackEnemy.EnemyMoveState == eEnemyMoveState.eMoveOnPath)
                 {
-                    ObjectFactory.Instance.LauchAExplore(attackEnemy.Position, ExloreType.eLightExp);
+                    ObjectFactory.Instance.LaunchAnExplosion(attackEnemy.Position, ExplosionType.eLightExp);
                     attackEnemy.Hurt(Damage);
                 }
             }

@@ -1,6 +1,4 @@
 namespace TowerDefense
 {	
-//-----------------------------------------------------------------------------
-// %1 Enumerations (no classes no structs)
 	enum MusicId { Background } // music id
 } // namespace

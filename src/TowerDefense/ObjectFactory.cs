@@ -20,7 +20,7 @@ namespace TowerDefense
             public CGPoint myTargetPos;
             public float fSpeed;
             public int nDamage;
-            public ExloreType eExplore;
+            public ExplosionType eExplosion;
         }
 
         /// <summary>
@@ -38,13 +38,13 @@ namespace TowerDefense
         private const float RocketSpeed = 200.0f;
         private const float LaserBallSpeed = 260.0f;
 
-        private const float ExploreFrameDelay = 0.15f;
-        private const int ExploreFrameNum = 2;
+        private const float ExplosionFrameDelay = 0.15f;
+        private const int ExplosionFrameNum = 2;
 
         private static ObjectFactory instance = new ObjectFactory();
 
         private List<Missile> myMissileList = new List<Missile>();
-        private List<Explosion> myExploreList = new List<Explosion>();
+        private List<Explosion> myExplosionList = new List<Explosion>();
         private Random random = new Random(Environment.TickCount);
 
         private ObjectFactory()
@@ -128,14 +128,14 @@ namespace TowerDefense
 
         public void Tick(float dt)
         {
-            for (int i = myExploreList.Count - 1; i >= 0; --i)
+            for (int i = myExplosionList.Count - 1; i >= 0; --i)
             {
-                Explosion explore = myExploreList[i];
-                explore.fTimeLeft -= dt;
-                if (explore.fTimeLeft <= 0)
+                Explosion explosion = myExplosionList[i];
+                explosion.fTimeLeft -= dt;
+                if (explosion.fTimeLeft <= 0)
                 {
-                    RemoveFromMap(explore.mySprite);
-                    myExploreList.RemoveAt(i);
+                    RemoveFromMap(explosion.mySprite);
+                    myExplosionList.RemoveAt(i);
                 }
             }
 
@@ -148,7 +148,7 @@ namespace TowerDefense
             }
         }
 
-        public void RemoveALLObjects()
+        public void RemoveAllObjects()
         {
             foreach (Missile missile in myMissileList)
             {
@@ -156,36 +156,36 @@ namespace TowerDefense
             }
             myMissileList.Clear();
 
-            foreach (Explosion explore in myExploreList)
+            foreach (Explosion explosion in myExplosionList)
             {
-                RemoveFromMap(explore.mySprite);
+                RemoveFromMap(explosion.mySprite);
             }
-            myExploreList.Clear();
+            myExplosionList.Clear();
         }
 
         /// <summary>
         /// Shows a short explosion at pos, in map space.
         /// </summary>
-        public void LauchAExplore(CGPoint pos, ExloreType type)
+        public void LaunchAnExplosion(CGPoint pos, ExplosionType type)
         {
-            string name = GetExploreName(type);
+            string name = GetExplosionName(type);
 
-            Explosion explore = new Explosion();
-            explore.mySprite = Sprite.SpriteWithFile(name + "_0.png");
-            explore.mySprite.Position = pos;
-            explore.fTimeLeft = ExploreFrameDelay * ExploreFrameNum;
+            Explosion explosion = new Explosion();
+            explosion.mySprite = Sprite.SpriteWithFile(name + "_0.png");
+            explosion.mySprite.Position = pos;
+            explosion.fTimeLeft = ExplosionFrameDelay * ExplosionFrameNum;
 
-            Animation animation = new Animation(name, ExploreFrameDelay);
-            for (int i = 0; i < ExploreFrameNum; ++i)
+            Animation animation = new Animation(name, ExplosionFrameDelay);
+            for (int i = 0; i < ExplosionFrameNum; ++i)
             {
                 animation.AddFrameWithFileName(name + "_" + i + ".png");
             }
 
-            GameMap.Instance.AddChild(explore.mySprite, ObjectZOrder);
-            explore.mySprite.RunAction(new Animate(animation, false));
-            myExploreList.Add(explore);
+            GameMap.Instance.AddChild(explosion.mySprite, ObjectZOrder);
+            explosion.mySprite.RunAction(new Animate(animation, false));
+            myExplosionList.Add(explosion);
 
-            if (type == ExloreType.eCarExp)
+            if (type == ExplosionType.eCarExp)
             {
                 HSSManager.Instance.Play(SoundId.CarExplore);
             }
@@ -194,24 +194,24 @@ namespace TowerDefense
         /// <summary>
         /// Sends a rocket of the tower level (0..2) from pos; it hurts the enemy for damage.
         /// </summary>
-        public void LauchARocket(CGPoint pos, Enemy enemy, int level, int damage)
+        public void LaunchARocket(CGPoint pos, Enemy enemy, int level, int damage)
         {
             Launch("Resources\\bullet\\rocketlevel" + (level + 1) + ".png", pos, enemy,
-                RocketSpeed, damage, ExloreType.eRocketExp);
+                RocketSpeed, damage, ExplosionType.eRocketExp);
         }
 
         /// <summary>
         /// Sends a laser ball of the tower level (0..2) from pos; it hurts the enemy for the laser
         /// tower's damage at that level.
         /// </summary>
-        public void LauchALaserBall(CGPoint pos, Enemy enemy, int level)
+        public void LaunchALaserBall(CGPoint pos, Enemy enemy, int level)
         {
             TowerData data = GameSetting.Instance.GetTowerData(TowerType.Laser, level + 1);
             Launch("Resources\\bullet\\laserballlevel" + (level + 1) + ".png", pos, enemy,
-                LaserBallSpeed, random.Next(data.MinDamage, data.MaxDamage), ExloreType.eLaserExp);
+                LaserBallSpeed, random.Next(data.MinDamage, data.MaxDamage), ExplosionType.eLaserExp);
         }
 
-        private void Launch(string file, CGPoint pos, Enemy enemy, float speed, int damage, ExloreType type)
+        private void Launch(string file, CGPoint pos, Enemy enemy, float speed, int damage, ExplosionType type)
         {
             Missile missile = new Missile();
             missile.mySprite = Sprite.SpriteWithFile(file);
@@ -220,7 +220,7 @@ namespace TowerDefense
             missile.myTargetPos = enemy.Position;
             missile.fSpeed = speed;
             missile.nDamage = damage;
-            missile.eExplore = type;
+            missile.eExplosion = type;
             missile.mySprite.Rotation = Tower.GetRotation(pos.X - enemy.Position.X, pos.Y - enemy.Position.Y);
 
             GameMap.Instance.AddChild(missile.mySprite, ObjectZOrder);
@@ -261,7 +261,7 @@ namespace TowerDefense
             }
 
             RemoveFromMap(missile.mySprite);
-            LauchAExplore(missile.myTargetPos, missile.eExplore);
+            LaunchAnExplosion(missile.myTargetPos, missile.eExplosion);
             if (missile.myTarget != null)
             {
                 missile.myTarget.Hurt(missile.nDamage);
@@ -269,17 +269,17 @@ namespace TowerDefense
             return true;
         }
 
-        private static string GetExploreName(ExloreType type)
+        private static string GetExplosionName(ExplosionType type)
         {
             switch (type)
             {
-                case ExloreType.eRocketExp:
+                case ExplosionType.eRocketExp:
                     return "Resources\\explosion\\rocketexp";
-                case ExloreType.eLaserExp:
+                case ExplosionType.eLaserExp:
                     return "Resources\\explosion\\laserexp";
-                case ExloreType.eRadioExp:
+                case ExplosionType.eRadioExp:
                     return "Resources\\explosion\\radioexp";
-                case ExloreType.eCarExp:
+                case ExplosionType.eCarExp:
                     return "Resources\\explosion\\carexp";
                 default:
                     return "Resources\\explosion\\lightexp";

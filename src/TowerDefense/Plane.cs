@@ -75,16 +75,16 @@ namespace TowerDefense
             base.Die();
             EnemyMoveState = eEnemyMoveState.eDying;
             GameMap.Instance.RemoveEnemy(this);
-            ObjectFactory.Instance.LauchAExplore(position, ExloreType.eCarExp);
+            ObjectFactory.Instance.LaunchAnExplosion(position, ExplosionType.eCarExp);
         }
         /// <summary>
         /// After the delay runs out, fades opacity by half the elapsed time per tick, so a full
         /// fade from 1 takes about 2 seconds. The enemy is removed once the fade is finished.
         /// </summary>
-        protected override void Disppear(float fTime)
+        protected override void Disappear(float fTime)
         {
-	        myDisAppearTime -= fTime;
-	        if(myDisAppearTime <= 0){
+	        myDisappearTime -= fTime;
+	        if(myDisappearTime <= 0){
 		        moveSprite.Opacity -=fTime/2;
 		        if(moveSprite.Opacity <=0)
 		        {

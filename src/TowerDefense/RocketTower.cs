@@ -20,7 +20,7 @@ namespace TowerDefense
             }
             // Hidden, but created now so its content size is known before it is first shown.
             fireSprite = Cocos2d.Sprite.SpriteWithFile(spriteName[Level * 2]);
-            fireSprite.Visible = false;// for caculate sprite content rect
+            fireSprite.Visible = false;// for calculating the sprite content rect
 
             RotateSpeed = 10.0f;
             IsOneRocketOut = false;
@@ -61,7 +61,7 @@ namespace TowerDefense
         {
             if (!IsOneRocketOut)
             {
-                ObjectFactory.Instance.LauchARocket(position, attackEnemy, Level, Damage);
+                ObjectFactory.Instance.LaunchARocket(position, attackEnemy, Level, Damage);
                 HSSManager.Instance.Play(SoundId.RocketShoot);
                 IsOneRocketOut = true;
             }

@@ -9,28 +9,11 @@ namespace TowerDefense
     /// </summary>
     class ScreenMenu : Cocos2d.CocosMenu
     {
-        #region 类/结构/枚举
-
-        #endregion
-        #region 静态变量/常量
-
-        #endregion
-
-        #region 属性声明       
-        #endregion
-
         #region 构造、析构函数
         public ScreenMenu()
             : base()
         {
         }
-        #endregion
-
-        #region 公共属性
-
-        #endregion
-
-        #region 类方法
         #endregion
 
         #region 公共方法

@@ -77,13 +77,13 @@ namespace TowerDefense
             DyingAnimation();
 			// Replaces the default 4-second delay, so the corpse stays solid for half a second
 			// before fading.
-			myDisAppearTime = 0.5f;
+			myDisappearTime = 0.5f;
         }
 
-		protected override void Disppear(float fTime)
+		protected override void Disappear(float fTime)
 		{
-			myDisAppearTime -= fTime;
-			if(myDisAppearTime <= 0.0f)
+			myDisappearTime -= fTime;
+			if(myDisappearTime <= 0.0f)
 			{
 				// Opacity is in 0..1 and drops by half per second, so a full fade takes about two
 				// seconds after the delay.

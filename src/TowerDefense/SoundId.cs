@@ -1,7 +1,5 @@
 namespace TowerDefense
 {	
-//-----------------------------------------------------------------------------
-// %1 Enumerations (no classes no structs)
 	enum SoundId { MinigunShoot, LightingShoot, RocketShoot, FlameShoot, LaserShoot, RadioShoot, 
 		/// <summary>
 		/// SoundCount stays last so its value equals the number of sound ids before it.

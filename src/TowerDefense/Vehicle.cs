@@ -36,7 +36,7 @@ namespace TowerDefense
         protected override void Die()
         {
             base.Die();
-            ObjectFactory.Instance.LauchAExplore(position, ExloreType.eCarExp);
+            ObjectFactory.Instance.LaunchAnExplosion(position, ExplosionType.eCarExp);
             moveSprite.Visible = false;
             EnemyMoveState = eEnemyMoveState.eDying;
             GameMap.Instance.RemoveEnemy(this);

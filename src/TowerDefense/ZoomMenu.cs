@@ -10,7 +10,7 @@ namespace TowerDefense
     internal class ZoomMenu : Layer
     {
         private const int ItemSizeWidth = 122;
-        private const int ItemSizeHieght = 15;
+        private const int ItemSizeHeight = 15;
         readonly CGPoint startPos = new CGPoint(Director.Instance.WindowSize.Width / 2, Director.Instance.WindowSize.Height - 10);
 
         private Sprite myZoomBack;

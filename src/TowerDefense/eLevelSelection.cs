@@ -1,10 +1,5 @@
-using hssNET;
-using System.Windows.Forms;
-
-
 namespace TowerDefense
-{//-----------------------------------------------------------------------------
-    // * enumerations, constants...
+{
     public enum eLevelSelection {
         /// <summary>
         /// Map, difficulty and start/quit choices share one enum; eNone marks no selection.

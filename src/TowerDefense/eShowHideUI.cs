@@ -1,8 +1,4 @@
-using hssNET;
-
-
 namespace TowerDefense
-{//-----------------------------------------------------------------------------
-    // * enumerations, constants...
+{
     public enum eShowHideUI { eShowUI, eHidingUI, eHideUI, eShowingUI};
 }

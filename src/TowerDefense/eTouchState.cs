@@ -1,8 +1,5 @@
-using hssNET;
-
 namespace TowerDefense
-{//-----------------------------------------------------------------------------
-    // * enumerations, constants...
+{
     public enum eTouchState {
         /// <summary>
         /// Touch input modes, from help screens through map movement and tower placement to game

@@ -1,5 +1,4 @@
 namespace TowerDefense
-{//-----------------------------------------------------------------------------
-    // * enumerations, constants...
+{
     public enum eTowerAttackState { eSearchEnemy, eTryToAimEnemy, eFireOnEnemy }
 }

@@ -186,7 +186,7 @@ namespace TowerDefense.Tests
             // cells no ground enemy can cross, and the B52 costs 21, which ends the game.
             Until(() => GameEngine.Instance.WaveIndex == 1 && GameMap.Instance.EnemyList.Count == 0, 80, "wave 0 to clear", 0.1f);
             W.Run(() => GameEngine.Instance.WaveIndex = GameSetting.Instance.WaveList.FindIndex(w =>
-                w.Enemys.Any(g => g.Start == EnemyDef.B52) && w.Enemys.All(g => !g.Random && g.Start >= EnemyDef.Drone)));
+                w.Enemies.Any(g => g.Start == EnemyDef.B52) && w.Enemies.All(g => !g.Random && g.Start >= EnemyDef.Drone)));
             Enemy b52 = WaitFor(e => true, 5);
             List<string> fly = W.Run(() => Cells(GameSetting.Instance.FlyPath));
             Assert.IsType<AirCraft>(b52);
@@ -413,7 +413,7 @@ namespace TowerDefense.Tests
                 MessageRender.Instance.WaveIndex = waves.Count - 2;
             });
             Enemy b52 = WaitFor(e => true, 9);
-            W.Run(() => Assert.Equal(waves[waves.Count - 2].Enemys[0].HealthModifier
+            W.Run(() => Assert.Equal(waves[waves.Count - 2].Enemies[0].HealthModifier
                 * GameSetting.Instance.GetEnemyData(EnemyDef.B52).Life * GameEngine.Instance.EnemyModifier, b52.Life, 2));
             Until(() =>
             {
@@ -423,7 +423,7 @@ namespace TowerDefense.Tests
             Enemy e85 = WaitFor(e => true, 5);
             W.Run(() =>
             {
-                WaveEnemy group = waves[85].Enemys[0];
+                WaveEnemy group = waves[85].Enemies[0];
                 float normal = group.HealthModifier * GameSetting.Instance.GetEnemyData(Kind(e85, group)).Life * GameEngine.Instance.EnemyModifier;
                 Assert.True(e85.Life > normal * 1.05f, "life " + e85.Life + " after the loop, " + normal + " before");
                 Assert.Equal(waves.Count - 1, MessageRender.Instance.WaveIndex);
@@ -688,7 +688,7 @@ namespace TowerDefense.Tests
             Enemy e = WaitFor(x => true, 5);
             W.Run(() =>
             {
-                WaveEnemy group = GameSetting.Instance.WaveList[1].Enemys[0];
+                WaveEnemy group = GameSetting.Instance.WaveList[1].Enemies[0];
                 Assert.Equal(group.HealthModifier * GameSetting.Instance.GetEnemyData(Kind(e, group)).Life, e.Life, 2);
             });
         }

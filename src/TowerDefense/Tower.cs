@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using Cocos2d;
 namespace TowerDefense
 {
@@ -296,7 +295,7 @@ namespace TowerDefense
 			}
 
 			// Atan returns radians; * 2 / PI * 90 converts them to degrees.
-			float r = (float)(Math.Atan((double)(dx / dy)) * 2 / Math.PI * 90);
+			float r = (float)(Math.Atan(dx / dy) * 2 / Math.PI * 90);
 			if (dy > 0)
 			{
 				r += 180;
@@ -480,7 +479,7 @@ namespace TowerDefense
 						if(!bAttackDone)
 						{
 							bAttackDone = true;
-							DamageOnEnemys();
+							DamageOnEnemies();
 						}
 					}
 				}
@@ -526,7 +525,7 @@ namespace TowerDefense
 			}
 		}
 
-		private void DamageOnEnemys()
+		private void DamageOnEnemies()
 		{
 			if (GameEngine.Instance.GameState != GameState.Playing)
 			{
@@ -560,13 +559,13 @@ namespace TowerDefense
 						if (dRot < 90 || dRot > 150)
 						{
 							enemy.Hurt(Damage);
-							ObjectFactory.Instance.LauchAExplore(enemy.Position, ExloreType.eRadioExp);
+							ObjectFactory.Instance.LaunchAnExplosion(enemy.Position, ExplosionType.eRadioExp);
 						}
 					}
 					else
 					{
 						enemy.Hurt(Damage);
-						ObjectFactory.Instance.LauchAExplore(enemy.Position, ExloreType.eRadioExp);
+						ObjectFactory.Instance.LaunchAnExplosion(enemy.Position, ExplosionType.eRadioExp);
 					}
 				}
 			}

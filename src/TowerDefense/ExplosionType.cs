@@ -1,0 +1,7 @@
+namespace TowerDefense{
+    /// <summary>
+    /// One explosion kind per effect.
+    /// </summary>
+    public enum ExplosionType { eRocketExp, eLaserExp, eRadioExp, eCarExp, eLightExp};
+
+}
