@@ -6,7 +6,7 @@ namespace Cocos2d
     class MenuItemImage : CocosNode
     {
         bool isSelected;
-        bool isEnable;
+        bool isEnabled;
         Sprite normalImage;
         Sprite selectImage;
         Sprite disableImage;
@@ -75,11 +75,11 @@ namespace Cocos2d
         {
             get
             {
-                return isEnable;
+                return isEnabled;
             }
             set
             {
-                isEnable = value;
+                isEnabled = value;
             }
         }
 
