@@ -40,13 +40,13 @@ namespace TowerDefense
         /// A supported language inserts "-code" before the extension: ("menu", "png") becomes
         /// "menu-fr.png" in French and "menu.png" otherwise.
         /// </summary>
-        public string EncodeResFile(string fileName , string extention)
+        public string EncodeResFile(string fileName , string extension)
         {
             if (IsSupportedLanguage)
             {
-                return fileName + "-" + CurrentLanguage + "." + extention;
+                return fileName + "-" + CurrentLanguage + "." + extension;
             }
-            return fileName + "." + extention;
+            return fileName + "." + extension;
         }
 
 
